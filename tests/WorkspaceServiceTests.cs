@@ -52,18 +52,22 @@ public class WorkspaceServiceTests : IDisposable
     }
 
     [Fact]
-    public void SetCurrentWorkspace_IgnoresAPathItCannotCreate()
+    public void SetCurrentWorkspace_IgnoresAWhitespacePathOrOneItCannotCreate()
     {
         var file = Path.Combine(_root, "file");
         File.WriteAllText(file, "");
-        var service = new WorkspaceService();
-        service.SetCurrentWorkspace(_root);
+        foreach (var path in new[] { "  ", Path.Combine(file, "sub") })
+        {
+            var service = new WorkspaceService();
+            service.SetCurrentWorkspace(_root);
 
-        service.SetCurrentWorkspace(Path.Combine(file, "sub"));
+            service.SetCurrentWorkspace(path);
 
-        var settings = new WorkspaceService().Settings;
-        Assert.Equal(_root, settings.CurrentWorkspace);
-        Assert.Equal(new[] { _root }, settings.RecentWorkspaces);
+            Assert.Equal(_root, service.Settings.CurrentWorkspace);
+            var settings = new WorkspaceService().Settings;
+            Assert.Equal(_root, settings.CurrentWorkspace);
+            Assert.Equal(new[] { _root }, settings.RecentWorkspaces);
+        }
     }
 
     [Fact]

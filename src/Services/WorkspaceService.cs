@@ -89,9 +89,10 @@ public class WorkspaceService
 
     public void SetCurrentWorkspace(string path)
     {
-        // An empty or whitespace path makes CreateDirectory throw, so the method returns and
-        // nothing changes. A path that cannot be created is handled the same way.
-        if (string.IsNullOrWhiteSpace(path) || !Directory.Exists(path))
+        // An empty or whitespace path returns before anything changes. A path that cannot be
+        // created makes CreateDirectory throw, so the method returns there and nothing changes.
+        if (string.IsNullOrWhiteSpace(path)) return;
+        if (!Directory.Exists(path))
         {
             try { Directory.CreateDirectory(path); }
             catch { return; }
