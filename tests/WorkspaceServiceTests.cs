@@ -104,11 +104,15 @@ public class WorkspaceServiceTests : IDisposable
         new WorkspaceService().SetCurrentWorkspace(_root);
         File.WriteAllText(SettingsPath, json);
 
-        var settings = new WorkspaceService().Settings;
+        var service = new WorkspaceService();
+        var settings = service.Settings;
 
         var defaults = new WorkspaceSettings();
         Assert.Equal(defaults.CurrentWorkspace, settings.CurrentWorkspace);
         Assert.Empty(settings.RecentWorkspaces);
         Assert.Equal(defaults.SolutionFolders, settings.SolutionFolders);
+
+        service.SetCurrentWorkspace(_root);
+        if (json != "null") Assert.Equal(json, File.ReadAllText(SettingsPath + ".bak"));
     }
 }

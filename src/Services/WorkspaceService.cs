@@ -28,6 +28,8 @@ public class WorkspaceService
 
     public WorkspaceSettings Settings { get; private set; }
 
+    private bool _keepUnreadFile;
+
     public WorkspaceService()
     {
         Load();
@@ -52,6 +54,8 @@ public class WorkspaceService
         catch
         {
             Settings = new WorkspaceSettings();
+            // The file could not be read, so Save copies it aside before writing over it.
+            _keepUnreadFile = true;
         }
     }
 
@@ -63,6 +67,11 @@ public class WorkspaceService
         try
         {
             Directory.CreateDirectory(Path.GetDirectoryName(SettingsPath)!);
+            if (_keepUnreadFile)
+            {
+                File.Copy(SettingsPath, SettingsPath + ".bak", true);
+                _keepUnreadFile = false;
+            }
             var json = JsonSerializer.Serialize(Settings, new JsonSerializerOptions { WriteIndented = true });
             File.WriteAllText(SettingsPath, json);
         }
